@@ -1,0 +1,3 @@
+namespace CyvaRex.Data.Sensors
+{
+}
