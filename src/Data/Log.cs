@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace CyvaRex.Data
 {
@@ -56,5 +57,23 @@ namespace CyvaRex.Data
         Drivers,
         SensorCondition,
         CommandStatus
+    }
+
+    /// <summary>
+    /// Writes log entries to the console and to the file that the DefaultLogFile setting names.
+    /// </summary>
+    public class MachineLog
+    {
+        public static readonly MachineLog Log = new MachineLog();
+
+        /// <summary>
+        /// Writes one line: the time, LogEntryType.Error, the error and the message.
+        /// </summary>
+        public void AddError(Errors error, string Message = null)
+        {
+            string line = string.Join("\t", DateTime.Now.ToString("o"), LogEntryType.Error, error, Message);
+            Console.WriteLine(line);
+            File.AppendAllText(Properties.Settings.Default.DefaultLogFile, line + Environment.NewLine);
+        }
     }
 }

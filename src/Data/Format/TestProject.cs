@@ -89,4 +89,12 @@ namespace CyvaRex.Data.Format
            
         }
     }
+
+    /// <summary>
+    /// Sample images of a project's marks, saved with the project.
+    /// </summary>
+    [Serializable]
+    public class MarkSampleImage
+    {
+    }
 }
