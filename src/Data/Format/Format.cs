@@ -350,8 +350,8 @@ namespace CyvaRex.Data.Format
         public virtual string ReadError { get { return null; } set { } }
 
         /// <summary>
-        /// Calls two-parameter methods named TryParse on T, such as int.TryParse(string, out int),
-        /// in GetMethods order; the first one that succeeds wins. Returns defvalue when T has none
+        /// Calls two-parameter methods named TryParse on T that take a string first, such as
+        /// int.TryParse(string, out int), in GetMethods order; the first one that succeeds wins. Returns defvalue when T has none
         /// or every attempt fails.
         /// </summary>
         public T TryParse<T>(string input, int ignore, T defvalue)
@@ -365,7 +365,7 @@ namespace CyvaRex.Data.Format
 
             foreach (MethodInfo m in methods)
             {
-                if (m.GetParameters().Length == 2 && m.Name == "TryParse")
+                if (m.GetParameters().Length == 2 && m.Name == "TryParse" && m.GetParameters()[0].ParameterType == typeof(string))
                 {
                     // Drops the first ignore characters, then trims whitespace and commas: "Speed:
                     // 12.5," with ignore 6 yields "12.5". An ignore larger than the input length
@@ -386,14 +386,12 @@ namespace CyvaRex.Data.Format
     /// <summary>
     /// Data format for a Mill with 3 degrees of motion (XYZ) see Data.DataFile for definition of contents.
     /// </summary>
+    [Serializable]
     public class Scratch3 : DataFile
     {
         private bool _DataLoaded = false;
         private List<SensorSet> _Data = new List<SensorSet>();
-        /// <summary>
-        /// Never assigned, so Format returns null for this type.
-        /// </summary>
-        private string _Format;
+        private string _Format = "Scratch3";
         private float _Version = 3.0f;
         private SensorSet _Tare = new SensorSet();
 

@@ -36,7 +36,7 @@ namespace CyvaRex.Data.Format
 
         #region public properties
 
-        public bool DataLoaded { get { return _DataLoaded; } set { _DataLoaded = value; } }
+        public override bool DataLoaded { get { return _DataLoaded; } set { _DataLoaded = value; } }
 
         List<SensorSet> _Data = new List<SensorSet>();
 
@@ -65,6 +65,7 @@ namespace CyvaRex.Data.Format
                     return _ScratchFound;
 
                 ScratchFoundCache = true;
+                _ScratchFound = false;
 
                 foreach (var d in this.Data)
                 {
@@ -72,9 +73,9 @@ namespace CyvaRex.Data.Format
                     {
                         Parameters.StartDataPoint = (int)d.Raw.Virtual.Record;
                         _ScratchFound = true;
+                        break;
                     }
                 }
-                _ScratchFound = false;
 
                 return _ScratchFound;
             }
@@ -246,6 +247,7 @@ namespace CyvaRex.Data.Format
             cmd.ExecuteNonQuery();
 
             cmd = new SQLiteCommand(markDataTable, Database);
+            cmd.ExecuteNonQuery();
         }
 
         public new void Serialize(string fileName = null)

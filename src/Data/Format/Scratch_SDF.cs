@@ -114,7 +114,7 @@ namespace CyvaRex.Data.Format
                 {
                     try
                     {
-                        Parameters.Date = DateTime.Parse(tmpLine);
+                        Parameters.Date = DateTime.Parse(tmpLine.Substring("Time of Test:".Length));
                     }
                     catch
                     {
@@ -125,7 +125,7 @@ namespace CyvaRex.Data.Format
 
                     if (tmpLine.Length > 9 && "Version:" == tmpLine.Substring(0, 8).Trim().Trim(','))
                     {
-                        _Version = TryParse(tmpLine, 8, -1);
+                        _Version = TryParse(tmpLine, 8, -1f);
                         Parameters.StartLoadN = FindLineStartingWith(ref sr, "Start Load:", out tmpLine, out tmpOtherLines)
                             ? TryParse(tmpLine, "Start Load:".Length, -1d) : -1;
                         Parameters.Comments = Parameters.Comments;
@@ -406,7 +406,7 @@ namespace CyvaRex.Data.Format
 
         #region public properties
 
-        public bool DataLoaded { get { return _DataLoaded; } set { _DataLoaded = value; } }
+        public override bool DataLoaded { get { return _DataLoaded; } set { _DataLoaded = value; } }
 
         List<SensorSet> _Data = new List<SensorSet>();
 
@@ -435,6 +435,7 @@ namespace CyvaRex.Data.Format
                     return _ScratchFound;
 
                 ScratchFoundCache = true;
+                _ScratchFound = false;
 
                 foreach (var d in this.Data)
                 {
@@ -442,9 +443,9 @@ namespace CyvaRex.Data.Format
                     {
                         Parameters.StartDataPoint = (int)d.Raw.Virtual.Record;
                         _ScratchFound = true;
+                        break;
                     }
                 }
-                _ScratchFound = false;
 
                 return _ScratchFound;
             }

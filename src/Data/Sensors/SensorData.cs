@@ -426,12 +426,12 @@ namespace CyvaRex.Data.Sensors
                     dataRecordCount++;
 
                     //Tare calculation
-                    AnalogSensorSet tareValues = tareBuffer[currentTareBufferIndex % tareSize];
+                    AnalogSensorSet tareValues = tareBuffer[currentTareBufferIndex % tareSize] ?? new AnalogSensorSet();
                     //Add new record to the average load, remove oldest
                     tareBuffer[currentTareBufferIndex % tareSize] = set.Scaled;
                     // Running mean over the last tareSize scaled readings. The slot about to be
                     // overwritten holds the oldest reading, so its share leaves as the new share
-                    // enters. Example with tareSize 4: a new 2.0 replacing 1.0 moves the tare by
+                    // enters; an empty slot counts as zero. Example with tareSize 4: a new 2.0 replacing 1.0 moves the tare by
                     // 0.5 - 0.25 = 0.25.
                     foreach (AnalogSensors sensor in Enum.GetValues(typeof(AnalogSensors)))
                     {
@@ -491,10 +491,11 @@ namespace CyvaRex.Data.Sensors
         {
             lock (captured)
             {
-                // The window restarts from a zero tare, and TareComplete fires again after another
-                // tareSize records.
+                // The window is emptied and restarts from a zero tare, and TareComplete fires
+                // again after another tareSize records.
                 tareRecordCount = 0;
                 tare = new AnalogSensorSet();
+                Array.Clear(tareBuffer, 0, tareBuffer.Length);
             }
         }
 
