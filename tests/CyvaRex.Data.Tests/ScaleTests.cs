@@ -1,0 +1,68 @@
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using CyvaRex.Data.Sensors;
+using Xunit;
+
+public class ScaleTests
+{
+    [Fact]
+    public void ScaleValue_FollowsTheLineAndItsExtendedEnds()
+    {
+        var line = new Scale(2, 1);
+        Assert.Equal(11, line.ScaleValue(5), 9);
+        Assert.Equal(25, line.ScaleValue(12), 9);
+
+        var rising = new Scale();
+        rising.AddReading(-5, 0);
+        rising.AddReading(5, 10);
+        rising.Process();
+        Assert.Equal(3, rising.Segments.Count);
+        Assert.Equal(-5, rising.ScaleValue(-10), 9);
+        Assert.Equal(5, rising.ScaleValue(0), 9);
+        Assert.Equal(15, rising.ScaleValue(10), 9);
+
+        var falling = new Scale();
+        falling.AddReading(-5, 10);
+        falling.AddReading(5, 0);
+        falling.Process();
+        Assert.Equal(15, falling.ScaleValue(-10), 9);
+        Assert.Equal(-5, falling.ScaleValue(10), 9);
+    }
+
+    [Fact]
+    public void ProcessDepthCalibration_NeedsThreeReadingsWithAZero()
+    {
+        var scale = new Scale();
+        scale.AddReading(1, 0.0);
+        scale.AddReading(2, 0.001);
+        Assert.False(scale.ProcessDepthCalibration());
+
+        scale.AddReading(3, 0.002);
+        Assert.True(scale.ProcessDepthCalibration());
+        Assert.True(scale.Scaled);
+        Assert.NotEmpty(scale.Segments);
+
+        var noZero = new Scale();
+        noZero.AddReading(1, 0.001);
+        noZero.AddReading(2, 0.002);
+        noZero.AddReading(3, 0.003);
+        Assert.False(noZero.ProcessDepthCalibration());
+    }
+
+    [Fact]
+    public void BinaryFormatter_KeepsTheScale()
+    {
+        var scale = new Scale();
+        scale.AddReading(-5, 0);
+        scale.AddReading(5, 10);
+        scale.Process();
+
+        var stream = new MemoryStream();
+        new BinaryFormatter().Serialize(stream, scale);
+        stream.Position = 0;
+        var back = (Scale)new BinaryFormatter().Deserialize(stream);
+
+        foreach (double volts in new[] { -10.0, -2.5, 0, 7.5, 10 })
+            Assert.Equal(scale.ScaleValue(volts), back.ScaleValue(volts));
+    }
+}
