@@ -351,8 +351,8 @@ namespace CyvaRex.Data.Format
 
         /// <summary>
         /// Calls two-parameter methods named TryParse on T that take a string first, such as
-        /// int.TryParse(string, out int), in GetMethods order; the first one that succeeds wins. Returns defvalue when T has none
-        /// or every attempt fails.
+        /// int.TryParse(string, out int), in GetMethods order; the first one that succeeds wins.
+        /// Returns defvalue when T has none or every attempt fails.
         /// </summary>
         public T TryParse<T>(string input, int ignore, T defvalue)
         {

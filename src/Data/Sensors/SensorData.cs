@@ -431,8 +431,8 @@ namespace CyvaRex.Data.Sensors
                     tareBuffer[currentTareBufferIndex % tareSize] = set.Scaled;
                     // Running mean over the last tareSize scaled readings. The slot about to be
                     // overwritten holds the oldest reading, so its share leaves as the new share
-                    // enters; an empty slot counts as zero. Example with tareSize 4: a new 2.0 replacing 1.0 moves the tare by
-                    // 0.5 - 0.25 = 0.25.
+                    // enters; an empty slot counts as zero. Example with tareSize 4: a new 2.0
+                    // replacing 1.0 moves the tare by 0.5 - 0.25 = 0.25.
                     foreach (AnalogSensors sensor in Enum.GetValues(typeof(AnalogSensors)))
                     {
                         tare[sensor] += (set.Scaled[sensor]/tareSize) - (tareValues[sensor]/tareSize);
