@@ -87,17 +87,15 @@ public class Gen5FileTests
         // Half-window 1 mm at 1 record per mm: Width 3, so records 5 to 10 change.
         file.Smooth(DataSmoothing.WindowAverage, 1.0);
 
-        Assert.Equal((ZPos(4) + ZPos(5) + ZPos(6)) / 3.0, file.Data[5].Scaled.Depth, 12);
+        Assert.Equal((Gen5Sample.ZPos(4) + Gen5Sample.ZPos(5) + Gen5Sample.ZPos(6)) / 3.0, file.Data[5].Scaled.Depth, 12);
         foreach (int i in new[] { 0, 3, 4, 11, 12, 19 })
-            Assert.Equal(ZPos(i), file.Data[i].Scaled.Depth);
+            Assert.Equal(Gen5Sample.ZPos(i), file.Data[i].Scaled.Depth);
         Assert.All(file.Data, record => Assert.Equal(2.0, record.Scaled.NormalLoad, 12));
 
         var other = Read(out _);
         other.Smooth(DataSmoothing.Exponential, 1.0);
-        Assert.Equal(Enumerable.Range(0, Gen5Sample.Rows).Select(ZPos), other.Data.Select(r => r.Scaled.Depth));
+        Assert.Equal(Enumerable.Range(0, Gen5Sample.Rows).Select(Gen5Sample.ZPos), other.Data.Select(r => r.Scaled.Depth));
     }
-
-    static double ZPos(int i) { return Gen5Sample.ZPos(i); }
 
     [Fact]
     public void DumpCsv_WritesSectionsOfTheFirstRecordAndScaledValues()
