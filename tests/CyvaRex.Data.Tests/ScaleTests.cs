@@ -5,6 +5,18 @@ using Xunit;
 
 public class ScaleTests
 {
+    /// <summary>
+    /// A scale through the readings (-5 V, atMinus5) and (5 V, atPlus5).
+    /// </summary>
+    static Scale TwoReadings(double atMinus5, double atPlus5)
+    {
+        var scale = new Scale();
+        scale.AddReading(-5, atMinus5);
+        scale.AddReading(5, atPlus5);
+        scale.Process();
+        return scale;
+    }
+
     [Fact]
     public void ScaleValue_FollowsTheLineAndItsExtendedEnds()
     {
@@ -12,19 +24,13 @@ public class ScaleTests
         Assert.Equal(11, line.ScaleValue(5), 9);
         Assert.Equal(25, line.ScaleValue(12), 9);
 
-        var rising = new Scale();
-        rising.AddReading(-5, 0);
-        rising.AddReading(5, 10);
-        rising.Process();
+        var rising = TwoReadings(0, 10);
         Assert.Equal(3, rising.Segments.Count);
         Assert.Equal(-5, rising.ScaleValue(-10), 9);
         Assert.Equal(5, rising.ScaleValue(0), 9);
         Assert.Equal(15, rising.ScaleValue(10), 9);
 
-        var falling = new Scale();
-        falling.AddReading(-5, 10);
-        falling.AddReading(5, 0);
-        falling.Process();
+        var falling = TwoReadings(10, 0);
         Assert.Equal(15, falling.ScaleValue(-10), 9);
         Assert.Equal(-5, falling.ScaleValue(10), 9);
     }
@@ -52,10 +58,7 @@ public class ScaleTests
     [Fact]
     public void BinaryFormatter_KeepsTheScale()
     {
-        var scale = new Scale();
-        scale.AddReading(-5, 0);
-        scale.AddReading(5, 10);
-        scale.Process();
+        var scale = TwoReadings(0, 10);
 
         var stream = new MemoryStream();
         new BinaryFormatter().Serialize(stream, scale);
