@@ -9,19 +9,10 @@ using Xunit;
 
 public class Gen5FileTests
 {
-    static Scratch4 Read(out string path)
-    {
-        path = Gen5Sample.Write(Gen5Sample.NewFolder());
-        var file = new Scratch4();
-        file.ReadFile(path);
-        Assert.True(file.DataLoaded, file.ReadError);
-        return file;
-    }
-
     [Fact]
     public void ReadFile_ReadsHeaderTaresAndRecords()
     {
-        var file = Read(out string path);
+        var file = Gen5Sample.Read(out string path);
 
         Assert.Null(file.ReadError);
         Assert.Equal(new DateTime(2026, 3, 4, 10, 20, 30), file.Parameters.Date);
@@ -71,7 +62,7 @@ public class Gen5FileTests
     [Fact]
     public void ScofStatistics_OverTheScratchWindow()
     {
-        var file = Read(out _);
+        var file = Gen5Sample.Read(out _);
         // 8 records from record 4; the window skips the first 8/5 + 8/10 = 1 of them.
         double[] scof = Enumerable.Range(5, 7).Select(i => Gen5Sample.XLoad(i) / 2.0).ToArray();
         double mean = scof.Average();
@@ -83,7 +74,7 @@ public class Gen5FileTests
     [Fact]
     public void Smooth_WindowAverageKeepsEdgesAndConstants_ExponentialChangesNothing()
     {
-        var file = Read(out _);
+        var file = Gen5Sample.Read(out _);
         // Half-window 1 mm at 1 record per mm: Width 3, so records 5 to 10 change.
         file.Smooth(DataSmoothing.WindowAverage, 1.0);
 
@@ -92,7 +83,7 @@ public class Gen5FileTests
             Assert.Equal(Gen5Sample.ZPos(i), file.Data[i].Scaled.Depth);
         Assert.All(file.Data, record => Assert.Equal(2.0, record.Scaled.NormalLoad, 12));
 
-        var other = Read(out _);
+        var other = Gen5Sample.Read(out _);
         other.Smooth(DataSmoothing.Exponential, 1.0);
         Assert.Equal(Enumerable.Range(0, Gen5Sample.Rows).Select(Gen5Sample.ZPos), other.Data.Select(r => r.Scaled.Depth));
     }
@@ -100,7 +91,7 @@ public class Gen5FileTests
     [Fact]
     public void DumpCsv_WritesSectionsOfTheFirstRecordAndScaledValues()
     {
-        var file = Read(out string path);
+        var file = Gen5Sample.Read(out string path);
         string csv = Path.ChangeExtension(path, "csv");
         file.DumpCsv(csv);
 
@@ -128,7 +119,7 @@ public class Gen5FileTests
     [Fact]
     public void Serialize_WritesSdf4AndSdfThatReadBack()
     {
-        var file = Read(out string path);
+        var file = Gen5Sample.Read(out string path);
         file.Serialize(path);
         Scratch4 back4;
         using (var stream = File.OpenRead(Path.ChangeExtension(path, "sdf4")))

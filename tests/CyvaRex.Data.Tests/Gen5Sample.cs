@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using CyvaRex.Data.Format;
+using Xunit;
 
 /// <summary>
 /// Writes a Gen5 4.x text file: an 8 mm mark at 10 mm/s and 10 records/s (1 record per mm,
@@ -29,6 +31,18 @@ static class Gen5Sample
             "Z Depth Tare Value: 0.3", "X Position Tare Value: 0.4",
             "Time (s) - X Load (N) - Z Load (N) - X Pos. (mm) - Z Pos. (um)" }.Concat(rows));
         return path;
+    }
+
+    /// <summary>
+    /// Writes the file into a new folder and reads it with Scratch4.
+    /// </summary>
+    public static Scratch4 Read(out string path)
+    {
+        path = Write(NewFolder());
+        var file = new Scratch4();
+        file.ReadFile(path);
+        Assert.True(file.DataLoaded, file.ReadError);
+        return file;
     }
 
     public static string NewFolder()

@@ -12,9 +12,8 @@ public class Scratch5Tests
     [Fact]
     public void SerializeAndCheckFormat_RoundTripTheMark()
     {
-        string folder = Gen5Sample.NewFolder();
-        var gen5 = new Scratch4();
-        gen5.ReadFile(Gen5Sample.Write(folder));
+        var gen5 = Gen5Sample.Read(out string gen5Path);
+        string folder = Path.GetDirectoryName(gen5Path);
         string path = Path.Combine(folder, "mark.scratch5");
         new Scratch5 { Parameters = gen5.Parameters, Data = gen5.Data, Tare = gen5.Tare }.Serialize(path);
 

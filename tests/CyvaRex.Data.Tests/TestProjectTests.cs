@@ -10,9 +10,8 @@ public class TestProjectTests
     [Fact]
     public void SerializeAndDeserialize_RoundTripTheProject()
     {
-        string folder = Gen5Sample.NewFolder();
-        var mark = new Scratch4();
-        mark.ReadFile(Gen5Sample.Write(folder));
+        var mark = Gen5Sample.Read(out string markPath);
+        string folder = Path.GetDirectoryName(markPath);
         var project = new TestProject { TestSystems = new List<string> { "coating A" } };
         project.Samples["coating A"] = new Dictionary<string, DataFile> { { "mark 1", mark } };
         project.TryPath(folder, "project.tp");
