@@ -75,10 +75,12 @@ public class Gen5FileTests
     public void Smooth_WindowAverageKeepsEdgesAndConstants_ExponentialChangesNothing()
     {
         var file = Gen5Sample.Read(out _);
-        // Half-window 1 mm at 1 record per mm: Width 3, so records 5 to 10 change.
+        // Half-window 1 mm at 1 record per mm: Width 3, so records 5 to 10 change, each to the
+        // mean of its unsmoothed neighbours.
         file.Smooth(DataSmoothing.WindowAverage, 1.0);
 
-        Assert.Equal((Gen5Sample.ZPos(4) + Gen5Sample.ZPos(5) + Gen5Sample.ZPos(6)) / 3.0, file.Data[5].Scaled.Depth, 12);
+        for (int i = 5; i <= 10; i++)
+            Assert.Equal((Gen5Sample.ZPos(i - 1) + Gen5Sample.ZPos(i) + Gen5Sample.ZPos(i + 1)) / 3.0, file.Data[i].Scaled.Depth, 12);
         foreach (int i in new[] { 0, 3, 4, 11, 12, 19 })
             Assert.Equal(Gen5Sample.ZPos(i), file.Data[i].Scaled.Depth);
         Assert.All(file.Data, record => Assert.Equal(2.0, record.Scaled.NormalLoad, 12));

@@ -224,26 +224,34 @@ namespace CyvaRex.Data.Format
                         total.Raw.Virtual.Contrast += this.Data[x].Raw.Virtual.Contrast;
                     }
 
+                    // Data is smoothed in place, so the running sum reads the records as they were
+                    // before.
+                    List<SensorSet> unsmoothed = JsonConvert.DeserializeObject<List<SensorSet>>(JsonConvert.SerializeObject(this.Data));
+
                     // Only points with a full half-window on both sides change; the first and last
                     // Width / 2 points of the range keep their values. Only the scaled loads,
                     // depth and lateral position, plus SCoF and Contrast, are smoothed; Tared is
                     // left as is.
                     for (int x = (Parameters.StartDataPoint + (Width / 2)); (x < Parameters.StartDataPoint + Parameters.DataPoints - (Width / 2)); x++)
                     {
+                        // From the second point on, the window moves by one: record x + Width / 2
+                        // enters and record x - Width / 2 - 1 leaves.
+                        if (x > Parameters.StartDataPoint + (Width / 2))
+                        {
+                            total.Scaled.TangentionalLoad += unsmoothed[x + (Width / 2)].Scaled.TangentionalLoad - unsmoothed[x - (Width / 2) - 1].Scaled.TangentionalLoad;
+                            total.Scaled.NormalLoad += unsmoothed[x + (Width / 2)].Scaled.NormalLoad - unsmoothed[x - (Width / 2) - 1].Scaled.NormalLoad;
+                            total.Scaled.Depth += unsmoothed[x + (Width / 2)].Scaled.Depth - unsmoothed[x - (Width / 2) - 1].Scaled.Depth;
+                            total.Scaled.LateralPosition += unsmoothed[x + (Width / 2)].Scaled.LateralPosition - unsmoothed[x - (Width / 2) - 1].Scaled.LateralPosition;
+                            total.Raw.Virtual.SCoF += unsmoothed[x + (Width / 2)].Raw.Virtual.SCoF - unsmoothed[x - (Width / 2) - 1].Raw.Virtual.SCoF;
+                            total.Raw.Virtual.Contrast += unsmoothed[x + (Width / 2)].Raw.Virtual.Contrast - unsmoothed[x - (Width / 2) - 1].Raw.Virtual.Contrast;
+                        }
+
                         this.Data[x].Scaled.TangentionalLoad = total.Scaled.TangentionalLoad / (double)Width;
                         this.Data[x].Scaled.NormalLoad = total.Scaled.NormalLoad / (double)Width;
                         this.Data[x].Scaled.Depth = total.Scaled.Depth / (double)Width;
                         this.Data[x].Scaled.LateralPosition = total.Scaled.LateralPosition / (double)Width;
                         this.Data[x].Raw.Virtual.SCoF = total.Raw.Virtual.SCoF / (double)Width;
                         this.Data[x].Raw.Virtual.Contrast = total.Raw.Virtual.Contrast / (double)Width;
-
-                        total.Scaled.TangentionalLoad += this.Data[x + (Width / 2)].Scaled.TangentionalLoad - this.Data[x - (Width / 2)].Scaled.TangentionalLoad;
-                        total.Scaled.NormalLoad += this.Data[x + (Width / 2)].Scaled.NormalLoad - this.Data[x - (Width / 2)].Scaled.NormalLoad;
-                        total.Scaled.Depth += this.Data[x + (Width / 2)].Scaled.Depth - this.Data[x - (Width / 2)].Scaled.Depth;
-                        total.Scaled.LateralPosition += this.Data[x + (Width / 2)].Scaled.LateralPosition - this.Data[x - (Width / 2)].Scaled.LateralPosition;
-                        total.Raw.Virtual.SCoF += this.Data[x + (Width / 2)].Raw.Virtual.SCoF - this.Data[x - (Width / 2)].Raw.Virtual.SCoF;
-                        total.Raw.Virtual.Contrast += this.Data[x + (Width / 2)].Raw.Virtual.Contrast - this.Data[x - (Width / 2)].Raw.Virtual.Contrast;
-
                     }
 
                     break;
