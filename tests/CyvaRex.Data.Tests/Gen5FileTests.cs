@@ -100,6 +100,7 @@ public class Gen5FileTests
         string[] lines = File.ReadAllLines(csv);
         Assert.Equal(Gen5Sample.Rows + 1, lines.Length);
         string[] header = lines[0].Split(',');
+        Assert.All(lines, line => Assert.Equal(header.Length, line.Split(',').Length));
         foreach (string section in new[] { "Raw_", "Virtual_", "Digital_", "Tared_", "Scaled_" })
             Assert.Contains(header, h => h.StartsWith(section));
         Assert.Equal("Scaled_" + string.Join(",Scaled_", Enum.GetNames(typeof(AnalogSensors))), string.Join(",", header.Skip(header.Length - 8)));

@@ -684,13 +684,14 @@ namespace CyvaRex.Data.Sensors
         /// <summary>
         /// Returns one string per enum value, in enum order, which is the order of DumpCsv's
         /// Virtual_ headers. Null reference fields become empty strings, and None becomes "N/A".
+        /// Commas become semicolons, so that each value stays one CSV field.
         /// </summary>
         public string[] GetValues()
         {
             List<string> val = new List<string>();
             foreach (VirtualSensors sensor in Enum.GetValues(typeof(VirtualSensors)))
             {
-                val.Add(this[sensor] == null ? "" : this[sensor].ToString());
+                val.Add(this[sensor] == null ? "" : this[sensor].ToString().Replace(",", ";"));
             }
 
             return val.ToArray();
