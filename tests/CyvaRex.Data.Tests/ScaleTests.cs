@@ -36,17 +36,20 @@ public class ScaleTests
     }
 
     [Fact]
-    public void ProcessDepthCalibration_NeedsThreeReadingsWithAZero()
+    public void ProcessDepthCalibration_NeedsThreeReadingsWithAZero_AndGivesThemBack()
     {
         var scale = new Scale();
-        scale.AddReading(1, 0.0);
-        scale.AddReading(2, 0.001);
+        scale.AddReading(0.5, 0.0);
+        scale.AddReading(1, 0.001);
         Assert.False(scale.ProcessDepthCalibration());
 
-        scale.AddReading(3, 0.002);
+        scale.AddReading(3, 0.003);
         Assert.True(scale.ProcessDepthCalibration());
         Assert.True(scale.Scaled);
-        Assert.NotEmpty(scale.Segments);
+        // 25.4 um per volt from the zero at 0.5 V.
+        Assert.Equal(0, scale.ScaleValue(0.5), 9);
+        Assert.Equal(12.7, scale.ScaleValue(1), 9);
+        Assert.Equal(63.5, scale.ScaleValue(3), 9);
 
         var noZero = new Scale();
         noZero.AddReading(1, 0.001);

@@ -238,14 +238,14 @@ namespace CyvaRex.Data.Sensors
             // Equal voltages on the two depth readings make dU zero, and the slope becomes
             // infinite or NaN.
             double mp = dV / dU;
-            // Uses the zero reading's stored voltage, which is already normalized.
-            double b = -1.0 * mp * Zerodata[1];
+            // The zero reading's stored voltage is normalized, so it goes back into volts first.
+            double b = -1.0 * mp * DeNormalizeVoltage(Zerodata[1]);
             //This calculates the depth
             this.Readings.Clear();
 
-            double Y = Low + ((High - Low) / 4.0) * mp + b;
+            double Y = (Low + (High - Low) / 4.0) * mp + b;
 
-            double Y2 = High - ((High - Low) / 4.0) * mp + b;
+            double Y2 = (High - (High - Low) / 4.0) * mp + b;
             // The zero reading goes back unchanged because its voltage is already normalized.
             // Passing it through AddReading would normalize it twice.
             this.Readings.Add(Zerodata);
