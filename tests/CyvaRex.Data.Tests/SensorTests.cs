@@ -27,11 +27,16 @@ public class SensorTests
         data.DataAcquisition(true);
         data.StartDataCapture(null);
 
-        data.Append(Readings(1, 2, 3, 4));
-        Assert.Equal(new[] { 3.0, 5, 7, 9 }, data.Captured.Select(s => Math.Round(s.Scaled.NormalLoad, 9)));
-        Assert.Equal(new[] { 3.0, 5, 7, 9 }, data.Captured.Select(s => Math.Round(s.Tared.NormalLoad, 9)));
-        Assert.Equal(new[] { 6.0 }, tares.Select(t => Math.Round(t, 9)));
+        data.Append(Readings(1, 2, 3));
+        Assert.Empty(tares);
         Assert.False(data.Validate());
+
+        // The fourth record fills the window: it is tared with the running tare (3 + 5 + 7) / 4.
+        data.Append(Readings(4));
+        Assert.Equal(new[] { 3.0, 5, 7, 9 }, data.Captured.Select(s => Math.Round(s.Scaled.NormalLoad, 9)));
+        Assert.Equal(new[] { 3.0, 5, 7, 5.25 }, data.Captured.Select(s => Math.Round(s.Tared.NormalLoad, 9)));
+        Assert.Equal(new[] { 6.0 }, tares.Select(t => Math.Round(t, 9)));
+        Assert.True(data.Validate());
 
         data.Append(Readings(0));
         Assert.Equal(1 - 6.0, data.Captured.Last().Tared.NormalLoad, 9);

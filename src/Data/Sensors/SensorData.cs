@@ -478,9 +478,8 @@ namespace CyvaRex.Data.Sensors
         {
             lock (captured)
             {
-                // Strictly greater, so the record that raises TareComplete is not yet enough; one
-                // more record is needed.
-                return (tareRecordCount > tareSize) && isAcquiring;
+                // True from the record that raises TareComplete on.
+                return (tareRecordCount >= tareSize) && isAcquiring;
             }
         }
 
