@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using CyvaRex;
 using CyvaRex.Data.Format;
 using CyvaRex.Data.Properties;
 using Xunit;
@@ -13,7 +17,9 @@ public class TestProjectTests
         var mark = Gen5Sample.Read(out string markPath);
         string folder = Path.GetDirectoryName(markPath);
         var project = new TestProject { TestSystems = new List<string> { "coating A" } };
-        project.Samples["coating A"] = new Dictionary<string, DataFile> { { "mark 1", mark } };
+        var legacy = new ScratchLegacy { RawScannedRegion = new Bitmap(2, 3) };
+        legacy.Parameters.Stylus = new Styli { Dimensions = new Dictionary<string, double> { { "radius", 0.4 } } };
+        project.Samples["coating A"] = new Dictionary<string, DataFile> { { "mark 1", mark }, { "mark 2", legacy } };
         project.TryPath(folder, "project.tp");
         project.Serialize();
 
@@ -25,6 +31,9 @@ public class TestProjectTests
         var sample = Assert.IsType<Scratch4>(back.Samples["coating A"]["mark 1"]);
         Assert.Equal(mark.Data.Count, sample.Data.Count);
         Assert.Equal(mark.Parameters.StartDataPoint, sample.Parameters.StartDataPoint);
+        var backLegacy = Assert.IsType<ScratchLegacy>(back.Samples["coating A"]["mark 2"]);
+        Assert.Equal(3, backLegacy.RawScannedRegion.Height);
+        Assert.Equal(0.4, backLegacy.Parameters.Stylus.Dimensions["radius"]);
     }
 
     [Fact]
@@ -41,5 +50,23 @@ public class TestProjectTests
         string notProject = Gen5Sample.Write(folder);
         Assert.ThrowsAny<Exception>(() => TestProject.Deserialize(notProject));
         Assert.Contains("Could not read file from disk: " + notProject, File.ReadAllText(log));
+
+        // A file that names a type from outside the project is refused before that type is made.
+        string foreign = Path.Combine(folder, "foreign.tp");
+        using (var stream = File.Create(foreign))
+            new BinaryFormatter().Serialize(stream, new Foreign());
+        Foreign.Made = false;
+        Assert.Throws<SerializationException>(() => TestProject.Deserialize(foreign));
+        Assert.False(Foreign.Made);
+        Assert.Contains("Could not read file from disk: " + foreign, File.ReadAllText(log));
+    }
+
+    [Serializable]
+    class Foreign
+    {
+        public static bool Made;
+
+        [OnDeserialized]
+        void OnMade(StreamingContext context) { Made = true; }
     }
 }

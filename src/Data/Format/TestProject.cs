@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -70,7 +72,7 @@ namespace CyvaRex.Data.Format
             var stream = new FileStream(fileName, FileMode.Open);
             try
             {
-                var formatter = new BinaryFormatter();
+                var formatter = new BinaryFormatter { Binder = new ProjectTypesBinder() };
                 var proj = (TestProject)(formatter.Deserialize(stream));
                 proj.LastDiskPath = Path.GetDirectoryName(fileName);
                 proj.FileName = Path.GetFileName(fileName);
@@ -87,6 +89,37 @@ namespace CyvaRex.Data.Format
                 stream.Close();
             }
            
+        }
+    }
+
+    /// <summary>
+    /// Binds only the types that a project holds: the library's own, primitives and strings,
+    /// bitmaps, and the lists, dictionaries and their comparers made of these. Any other type
+    /// named in a project file throws, so that no object of it is made.
+    /// </summary>
+    sealed class ProjectTypesBinder : SerializationBinder
+    {
+        static readonly Type[] Collections = { typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !Allowed(type))
+                throw new SerializationException("A project file may not hold the type " + typeName + ".");
+            return type;
+        }
+
+        static bool Allowed(Type type)
+        {
+            if (type.IsArray)
+                return Allowed(type.GetElementType());
+            if (type.IsGenericType && !type.GetGenericArguments().All(Allowed))
+                return false;
+
+            return type.Assembly == typeof(TestProject).Assembly || type.IsPrimitive || type == typeof(string)
+                || type == typeof(Bitmap) || (type.IsGenericType && Collections.Contains(type.GetGenericTypeDefinition()))
+                || (type.Assembly == typeof(object).Assembly && type.BaseType != null && type.BaseType.IsGenericType
+                    && type.BaseType.GetGenericTypeDefinition() == typeof(EqualityComparer<>));
         }
     }
 
