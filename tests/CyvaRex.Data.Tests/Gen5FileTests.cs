@@ -43,6 +43,26 @@ public class Gen5FileTests
     }
 
     [Fact]
+    public void ReadFile_KeepsTheScratchWindowInsideTheData()
+    {
+        // The X position reaches a quarter of the length at row 1, before a quarter of the mark's
+        // 8 records, so the window starts at record 0.
+        var early = new Scratch4();
+        early.ReadFile(Gen5Sample.Write(Gen5Sample.NewFolder(), start: -1));
+        Assert.True(early.DataLoaded, early.ReadError);
+        Assert.True(early.ScratchFound);
+        Assert.Equal(0, early.Parameters.StartDataPoint);
+        Assert.Equal(Enumerable.Range(0, Gen5Sample.Rows).Select(i => i < 8), early.Data.Select(r => r.Raw.Virtual.IsTesting));
+
+        // Fewer records than the mark holds: no scratch, but the file loads.
+        var shorter = new Scratch4();
+        shorter.ReadFile(Gen5Sample.Write(Gen5Sample.NewFolder(), 5));
+        Assert.True(shorter.DataLoaded, shorter.ReadError);
+        Assert.False(shorter.ScratchFound);
+        Assert.Equal(5, shorter.Data.Count);
+    }
+
+    [Fact]
     public void CheckFormatAndReadFile_RejectOtherAndMissingFiles()
     {
         string folder = Gen5Sample.NewFolder();

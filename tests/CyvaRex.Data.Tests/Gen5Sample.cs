@@ -16,14 +16,18 @@ static class Gen5Sample
     public const int Start = 4;
 
     public static double XLoad(int i) { return 0.5 + 0.1 * i; }
-    public static double XPos(int i) { return Math.Max(0, i - 4); }
+    public static double XPos(int i, int start = Start) { return Math.Max(0, i - start); }
     public static double ZPos(int i) { return i * i; }
 
-    public static string Write(string folder)
+    /// <summary>
+    /// Writes the file with the given number of rows and the X position shifted so that the
+    /// scratch starts at row start.
+    /// </summary>
+    public static string Write(string folder, int rowCount = Rows, int start = Start)
     {
         string path = Path.Combine(folder, "gen5.txt");
-        var rows = Enumerable.Range(0, Rows).Select(i => string.Join(",",
-            new[] { i / 10.0, XLoad(i), 2.0, XPos(i), ZPos(i) }.Select(v => v.ToString(CultureInfo.InvariantCulture))));
+        var rows = Enumerable.Range(0, rowCount).Select(i => string.Join(",",
+            new[] { i / 10.0, XLoad(i), 2.0, XPos(i, start), ZPos(i) }.Select(v => v.ToString(CultureInfo.InvariantCulture))));
         File.WriteAllLines(path, new[] {
             "Time of Test: 2026-03-04 10:20:30", "Version: 4.1", "Start Load: 1.5", "End Load: 10", "MHC: 3",
             "Scratch Start: 7", "Scratch Rate (mm/s): 10", "Scratch Length (mm): 8", "Lead In (ms): 250",

@@ -6,14 +6,14 @@ using Xunit;
 
 public class LegacyVsaTests
 {
-    static Scratch NewScratch(string name, double offset)
+    static Scratch NewScratch(string name, double offset, int rows = 20, int start = 4)
     {
         var series = new ScratchSeries
         {
-            ZLoad = Enumerable.Range(0, 20).Select(i => 2.0 + offset).ToArray(),
-            XLoad = Enumerable.Range(0, 20).Select(i => 0.1 * i + offset).ToArray(),
-            ZPos = Enumerable.Range(0, 20).Select(i => -0.5 * i).ToArray(),
-            XPos = Enumerable.Range(0, 20).Select(i => Math.Max(0.0, i - 4)).ToArray(),
+            ZLoad = Enumerable.Range(0, rows).Select(i => 2.0 + offset).ToArray(),
+            XLoad = Enumerable.Range(0, rows).Select(i => 0.1 * i + offset).ToArray(),
+            ZPos = Enumerable.Range(0, rows).Select(i => -0.5 * i).ToArray(),
+            XPos = Enumerable.Range(0, rows).Select(i => Math.Max(0.0, i - start)).ToArray(),
         };
         return new Scratch
         {
@@ -53,6 +53,20 @@ public class LegacyVsaTests
             Assert.Equal(i >= 4 && i < 12, record.Raw.Virtual.IsTesting);
             Assert.Equal((i - 4) / 10.0 * 10, record.Raw.Virtual.LateralPositionMm, 12);
         }
+    }
+
+    [Fact]
+    public void ConvertData_KeepsTheScratchWindowInsideTheData()
+    {
+        var project = new ScratchProject();
+        project.scratches.Add(NewScratch("early", 0, start: -1));
+        project.scratches.Add(NewScratch("short", 0, rows: 5));
+
+        var converted = LegacyVsaToScratchLegacy.ConvertData(project);
+
+        Assert.Equal(0, converted["early"].Parameters.StartDataPoint);
+        Assert.Equal(Enumerable.Range(0, 20).Select(i => i < 8), converted["early"].Data.Select(r => r.Raw.Virtual.IsTesting));
+        Assert.Equal(5, converted["short"].Data.Count);
     }
 
     [Fact]

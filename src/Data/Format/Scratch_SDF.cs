@@ -310,13 +310,17 @@ namespace CyvaRex.Data.Format
                     pad = (int)((Parameters.LeadInMm / 1000.0) * Parameters.CaptureRateHz);
                     Parameters.StartDataPoint = Parameters.StartDataPoint + pad;
                 }
+                // The window stays inside the data: a scratch found within the first quarter of
+                // the mark starts at record 0, and the lead-in pad moves it no further than the
+                // last full window.
+                Parameters.StartDataPoint = Math.Max(0, Math.Min(Parameters.StartDataPoint, Data.Count - Parameters.DataPoints));
             }
 
             for (int i = 0; i < Parameters.StartDataPoint; i++)
             {
                 Data[i].Raw.Virtual.IsTesting = false;
             }
-            for (int i = Parameters.StartDataPoint; i < Parameters.StartDataPoint + Parameters.DataPoints; i++)
+            for (int i = Parameters.StartDataPoint; i < Parameters.StartDataPoint + Parameters.DataPoints && i < Data.Count; i++)
             {
                 Data[i].Raw.Virtual.IsTesting = true;
             }
