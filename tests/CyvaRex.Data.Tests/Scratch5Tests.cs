@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
+using CyvaRex;
 using CyvaRex.Data.Format;
 using Xunit;
 
@@ -13,6 +14,8 @@ public class Scratch5Tests
     public void SerializeAndCheckFormat_RoundTripTheMark()
     {
         var gen5 = Gen5Sample.Read(out string gen5Path);
+        gen5.Parameters.Name = "mark 1";
+        gen5.Parameters.Stylus = new Styli { Name = "ball", Dimensions = new Dictionary<string, double> { { "radius", 0.4 } } };
         string folder = Path.GetDirectoryName(gen5Path);
         string path = Path.Combine(folder, "mark.scratch5");
         new Scratch5 { Parameters = gen5.Parameters, Data = gen5.Data, Tare = gen5.Tare }.Serialize(path);
@@ -25,6 +28,9 @@ public class Scratch5Tests
         Assert.Equal(gen5.Parameters.VelocityMmPerS, loaded.Parameters.VelocityMmPerS);
         Assert.Equal(gen5.Parameters.CaptureRateHz, loaded.Parameters.CaptureRateHz);
         Assert.Equal(gen5.Parameters.StartLoadN, loaded.Parameters.StartLoadN);
+        Assert.Equal(gen5.Parameters.Mark, loaded.Parameters.Mark);
+        Assert.Equal("mark 1", loaded.Parameters.Name);
+        Assert.Equal(0.4, loaded.Parameters.Stylus.Dimensions["radius"]);
         Assert.Equal(gen5.Tare.Scaled.Depth, loaded.Tare.Scaled.Depth);
         Assert.Equal(gen5.Data.Select(r => r.Scaled.Depth), loaded.Data.Select(r => r.Scaled.Depth));
         Assert.Equal(gen5.Data.Select(r => r.Raw.Virtual.IsTesting), loaded.Data.Select(r => r.Raw.Virtual.IsTesting));

@@ -493,12 +493,14 @@ namespace CyvaRex.Data.Format
                 Date = ss.Parameters.Date,
                 EndLoadN = ss.Parameters.EndLoadN,
                 LeadInMm = ss.Parameters.LeadInMm,
-                Mark = new MarkGeometry(),
+                Mark = ss.Parameters.Mark,
                 Mhc = ss.Parameters.Mhc,
+                Name = ss.Parameters.Name,
                 ReciprocationHz = ss.Parameters.ReciprocationHz,
                 Reciprocations = ss.Parameters.Reciprocations,
                 StartDataPoint = ss.Parameters.StartDataPoint,
                 StartLoadN = ss.Parameters.StartLoadN,
+                Stylus = ss.Parameters.Stylus,
                 VelocityMmPerS = ss.Parameters.VelocityMmPerS
             }; // Populate Test Parameters
             this._Data = ss.Data; //Populate Data as a series of sensor sets
