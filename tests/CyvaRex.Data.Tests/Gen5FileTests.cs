@@ -127,12 +127,12 @@ public class Gen5FileTests
         for (int i = 0; i < Gen5Sample.Rows; i++)
             Assert.EndsWith("," + string.Join(",", file.Data[i].Scaled.GetValues()), lines[i + 1]);
 
-        // Only the sets of the first record get a section.
-        var partial = new ScratchLegacy { Data = new List<SensorSet> { new SensorSet { Raw = new RawSensors { Analog = new AnalogSensorSet() }, Scaled = new AnalogSensorSet { Depth = 7 } } } };
+        // Only the sets of the first record get a section, the raw analog one too.
+        var partial = new ScratchLegacy { Data = new List<SensorSet> { new SensorSet { Scaled = new AnalogSensorSet { Depth = 7 } } } };
         partial.DumpCsv(csv);
         lines = File.ReadAllLines(csv);
-        Assert.Equal("Raw_" + string.Join(",Raw_", Enum.GetNames(typeof(AnalogSensors))) + ",Scaled_" + string.Join(",Scaled_", Enum.GetNames(typeof(AnalogSensors))), lines[0]);
-        Assert.Equal("0,0,0,0,0,0,0,0,0,0,0,7,0,0,0,0", lines[1]);
+        Assert.Equal("Scaled_" + string.Join(",Scaled_", Enum.GetNames(typeof(AnalogSensors))), lines[0]);
+        Assert.Equal("0,0,0,7,0,0,0,0", lines[1]);
 
         string none = Path.Combine(Path.GetDirectoryName(path), "none.csv");
         new Scratch4().DumpCsv(none);

@@ -316,7 +316,7 @@ namespace CyvaRex.Data.Format
                 // the header.
                 foreach (SensorSet item in Data)
                 {
-                    value = string.Join(",", item.Raw.Analog.GetValues());
+                    value = Data[0].Raw.Analog == null ? null : string.Join(",", item.Raw.Analog.GetValues());
                     headerWrite.Clear();
 
                     //Get the values of each set in order.
