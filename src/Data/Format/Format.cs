@@ -94,7 +94,11 @@ namespace CyvaRex.Data.Format
                 {
                     //Read the decompressed string data.
                     byte[] buffer = new byte[length];
-                    decompressGZipStream.Read(buffer, 0, length);
+                    // One Read may return fewer bytes than asked, so reading goes on until the
+                    // buffer is full or the stream ends.
+                    int read = 0, count;
+                    while (read < length && (count = decompressGZipStream.Read(buffer, read, length - read)) > 0)
+                        read += count;
                     return buffer;
                 }
             }
