@@ -69,7 +69,7 @@ namespace CyvaRex.Data.Format
 
         public static TestProject Deserialize(string fileName)
         {
-            var stream = new FileStream(fileName, FileMode.Open);
+            var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             try
             {
                 var formatter = new BinaryFormatter { Binder = new ProjectTypesBinder() };
