@@ -429,8 +429,14 @@ namespace CyvaRex.Data.Format
 
             BinaryFormatter binFmt = new BinaryFormatter();
             Stream fstream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None);
-            binFmt.Serialize(fstream, this);
-            fstream.Close();
+            try
+            {
+                binFmt.Serialize(fstream, this);
+            }
+            finally
+            {
+                fstream.Close();
+            }
 
         }
 

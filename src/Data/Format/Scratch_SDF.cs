@@ -66,8 +66,14 @@ namespace CyvaRex.Data.Format
             FileName = Path.ChangeExtension(FileName, "sdf4");
             var formatter = new BinaryFormatter();
             Stream stream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None);
-            formatter.Serialize(stream, this);
-            stream.Close();
+            try
+            {
+                formatter.Serialize(stream, this);
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         public override void ReadFile(string Filename)
