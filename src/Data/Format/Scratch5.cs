@@ -258,6 +258,7 @@ namespace CyvaRex.Data.Format
                 SQLiteConnection.CreateFile(this.FileName + ".sp5");
             }
 
+            this.Database?.Close();
             this.Database = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = this.FileName + ".sp5", Version = 3 }.ConnectionString);
 
             this.Database.Open();
