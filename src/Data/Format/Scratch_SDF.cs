@@ -134,7 +134,6 @@ namespace CyvaRex.Data.Format
                         _Version = TryParse(tmpLine, 8, -1f);
                         Parameters.StartLoadN = FindLineStartingWith(ref sr, "Start Load:", out tmpLine, out tmpOtherLines)
                             ? TryParse(tmpLine, "Start Load:".Length, -1d) : -1;
-                        Parameters.Comments = Parameters.Comments;
                         Parameters.EndLoadN = FindLineStartingWith(ref sr, "End Load:", out tmpLine, out tmpOtherLines)
                             ? TryParse(tmpLine, "End Load:".Length, -1d) : -1;
                         Parameters.Mhc = FindLineStartingWith(ref sr, "MHC:", out tmpLine, out tmpOtherLines)
@@ -178,9 +177,9 @@ namespace CyvaRex.Data.Format
                                 ? TryParse(tmpLine, "X Position Tare Value:".Length, -1d) : -1;
 
                     FindLineStartingWith(ref sr, "Time (s) - X Load (N) - Z Load (N) - X Pos. (mm) - Z Pos. (um)", out tmpLine, out tmpOtherLines);
-                    long tmpRecordedTimeticksPerTime = (long)(1 / (double)Parameters.CaptureRateHz * 10000000.0);
-                    long tmp_time_Recorded = 0;
-                    int tmpRecord = 0; ;
+                    long ticksPerRecord = (long)(1 / Parameters.CaptureRateHz * TimeSpan.TicksPerSecond);
+                    long testTime = 0;
+                    int tmpRecord = 0;
                     while (sr.Peek() >= 0)
                     {
                         var tmpDataLine = sr.ReadLine();
@@ -204,7 +203,7 @@ namespace CyvaRex.Data.Format
                                     {
                                         RecordedTime = TryParse<Int64>(tmpData[0], 0, -1),
                                         Record = tmpRecord,
-                                        TestTime = tmp_time_Recorded,
+                                        TestTime = testTime,
                                         Contrast = tmpData.Length > 5 ? TryParse(tmpData[5], 0, -1d) : 0,
                                         SCoF = TryParse(tmpData[1], 0, 0d) / TryParse(tmpData[2], 0, 0d),
                                         LateralPositionMm = 0 //calculated after start point is found
@@ -216,7 +215,7 @@ namespace CyvaRex.Data.Format
                             });
                         }
 
-                        tmp_time_Recorded += tmpRecordedTimeticksPerTime;
+                        testTime += ticksPerRecord;
                         tmpRecord++;
                     }
 
