@@ -224,7 +224,7 @@ namespace CyvaRex.Data.Format
                     for (var i = 0; i < Data.Count; i++)
                     {
                         Data[i].Raw.Virtual.LateralPositionMm =
-                            ((i - Parameters.StartDataPoint) / (double)Parameters.CaptureRateHz) * Parameters.VelocityMmPerS;
+                            ((i - Parameters.StartDataPoint) / Parameters.CaptureRateHz) * Parameters.VelocityMmPerS;
                     }
 
                     _DataLoaded = true;
@@ -253,16 +253,16 @@ namespace CyvaRex.Data.Format
                 return scofMean;
             }
 
-            double _scofMean = 0;
-            int _count = 0;
+            double scofSum = 0;
+            int count = 0;
             int j = Parameters.DataPoints / 5 + Parameters.DataPoints / 10;
             for (int i = Parameters.StartDataPoint + j; i < Parameters.StartDataPoint + Parameters.DataPoints; i++)
             {
-                _count++;
-                _scofMean += Data[i].Raw.Virtual.SCoF;
+                count++;
+                scofSum += Data[i].Raw.Virtual.SCoF;
             }
 
-            scofMean = _scofMean / (double)_count;
+            scofMean = scofSum / count;
             return scofMean;
         }
 
@@ -274,15 +274,15 @@ namespace CyvaRex.Data.Format
             }
 
             var j = Parameters.DataPoints / 5 + Parameters.DataPoints / 10;
-            double stdDev = 0;
+            double sumOfSquares = 0;
             int i = 0;
             int count = 0;
             for (i = Parameters.StartDataPoint + j; i < Parameters.StartDataPoint + Parameters.DataPoints; i++)
             {
-                stdDev += ((Data[i].Raw.Virtual.SCoF - scofMean) * (Data[i].Raw.Virtual.SCoF - scofMean));
+                sumOfSquares += ((Data[i].Raw.Virtual.SCoF - scofMean) * (Data[i].Raw.Virtual.SCoF - scofMean));
                 count++;
             }
-            scofStdDev = Math.Sqrt(stdDev / (double)(count - 1));
+            scofStdDev = Math.Sqrt(sumOfSquares / (count - 1));
             return scofStdDev;
         }
 
