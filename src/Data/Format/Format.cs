@@ -250,12 +250,12 @@ namespace CyvaRex.Data.Format
                             total.Raw.Virtual.Contrast += unsmoothed[x + (Width / 2)].Raw.Virtual.Contrast - unsmoothed[x - (Width / 2) - 1].Raw.Virtual.Contrast;
                         }
 
-                        this.Data[x].Scaled.TangentionalLoad = total.Scaled.TangentionalLoad / (double)Width;
-                        this.Data[x].Scaled.NormalLoad = total.Scaled.NormalLoad / (double)Width;
-                        this.Data[x].Scaled.Depth = total.Scaled.Depth / (double)Width;
-                        this.Data[x].Scaled.LateralPosition = total.Scaled.LateralPosition / (double)Width;
-                        this.Data[x].Raw.Virtual.SCoF = total.Raw.Virtual.SCoF / (double)Width;
-                        this.Data[x].Raw.Virtual.Contrast = total.Raw.Virtual.Contrast / (double)Width;
+                        this.Data[x].Scaled.TangentionalLoad = total.Scaled.TangentionalLoad / Width;
+                        this.Data[x].Scaled.NormalLoad = total.Scaled.NormalLoad / Width;
+                        this.Data[x].Scaled.Depth = total.Scaled.Depth / Width;
+                        this.Data[x].Scaled.LateralPosition = total.Scaled.LateralPosition / Width;
+                        this.Data[x].Raw.Virtual.SCoF = total.Raw.Virtual.SCoF / Width;
+                        this.Data[x].Raw.Virtual.Contrast = total.Raw.Virtual.Contrast / Width;
                     }
 
                     break;
