@@ -84,11 +84,11 @@ namespace CyvaRex.Data.Format
             using (MemoryStream msInput = new MemoryStream(input))
             {
                 //Read the length - first 4 bytes
-                byte[] insertLength = new byte[4];
-                msInput.Read(insertLength, 0, 4);
+                byte[] lengthPrefix = new byte[4];
+                msInput.Read(lengthPrefix, 0, 4);
                 // BitConverter uses this machine's byte order, so the reader must have the same
                 // endianness as the writer.
-                int length = BitConverter.ToInt32(insertLength, 0);
+                int length = BitConverter.ToInt32(lengthPrefix, 0);
 
                 using (GZipStream decompressGZipStream = new GZipStream(msInput, CompressionMode.Decompress))
                 {
