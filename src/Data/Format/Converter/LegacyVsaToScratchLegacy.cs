@@ -71,7 +71,7 @@ namespace CyvaRex.Data.Format.Converter
                 {
                     LengthMm = scratch.scratchData.lengthmm,
                     NominalWidth = scratch.scratchData.tipWidth,
-                    SourceImageDpmm = 11.8110236
+                    SourceImageDpmm = DataFile.DpiMm300
                 };
                 // Tare gets empty sensor sets so later code reading Tare members finds objects
                 // rather than unset sets.
