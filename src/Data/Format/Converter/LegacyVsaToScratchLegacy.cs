@@ -28,46 +28,46 @@ namespace CyvaRex.Data.Format.Converter
                 // same index, so each must hold at least as many entries.
                 for (int i = 0; i < scratch.scratchData.data.ZLoad.Count(); i++)
                 {
-                    SensorSet SensorData = new SensorSet();
+                    SensorSet sensorSet = new SensorSet();
                     // Raw is assigned in place, so its sub-sets must be created before the channel
                     // values are written into them.
-                    SensorData.Raw.Analog = new AnalogSensorSet();
-                    SensorData.Raw.Virtual = new VirtualSensorSet();
-                    SensorData.Scaled = new AnalogSensorSet();
+                    sensorSet.Raw.Analog = new AnalogSensorSet();
+                    sensorSet.Raw.Virtual = new VirtualSensorSet();
+                    sensorSet.Scaled = new AnalogSensorSet();
 
                     // Record holds the sample index, starting at zero.
-                    SensorData.Raw.Virtual.Record = i;
+                    sensorSet.Raw.Virtual.Record = i;
                     // Raw and scaled channels receive the same value, so no scaling is applied to
                     // converted data.
-                    SensorData.Scaled.NormalLoad = SensorData.Raw.Analog.NormalLoad = scratch.scratchData.data.ZLoad[i];
-                    SensorData.Scaled.TangentionalLoad = SensorData.Raw.Analog.TangentionalLoad = scratch.scratchData.data.XLoad[i];
-                    SensorData.Scaled.Depth = SensorData.Raw.Analog.Depth = scratch.scratchData.data.ZPos[i];
-                    SensorData.Scaled.LateralPosition = SensorData.Raw.Analog.LateralPosition = scratch.scratchData.data.XPos[i];
-                    data.Add(SensorData);
+                    sensorSet.Scaled.NormalLoad = sensorSet.Raw.Analog.NormalLoad = scratch.scratchData.data.ZLoad[i];
+                    sensorSet.Scaled.TangentionalLoad = sensorSet.Raw.Analog.TangentionalLoad = scratch.scratchData.data.XLoad[i];
+                    sensorSet.Scaled.Depth = sensorSet.Raw.Analog.Depth = scratch.scratchData.data.ZPos[i];
+                    sensorSet.Scaled.LateralPosition = sensorSet.Raw.Analog.LateralPosition = scratch.scratchData.data.XPos[i];
+                    data.Add(sensorSet);
                 }
 
-                ScratchLegacy ScratchData = new ScratchLegacy()
+                ScratchLegacy scratchLegacy = new ScratchLegacy()
                 {
                     Data = data,
                     Parameters = new TestParameters(),
                 };
 
-                ScratchData.Parameters.CaptureRateHz = scratch.scratchData.rate;
-                ScratchData.Parameters.Comments = "";
+                scratchLegacy.Parameters.CaptureRateHz = scratch.scratchData.rate;
+                scratchLegacy.Parameters.Comments = "";
                 // This is the time of conversion, not the time the scratch was captured.
-                ScratchData.Parameters.Date = DateTime.Now;
-                ScratchData.Parameters.Name = scratch.scratchName;
-                ScratchData.ScratchFound = true;
-                ScratchData.Parameters.VelocityMmPerS = scratch.scratchData.velocity;
+                scratchLegacy.Parameters.Date = DateTime.Now;
+                scratchLegacy.Parameters.Name = scratch.scratchName;
+                scratchLegacy.ScratchFound = true;
+                scratchLegacy.Parameters.VelocityMmPerS = scratch.scratchData.velocity;
                 // Both the stylus radius and the mark's nominal width are taken from tipWidth.
-                ScratchData.Parameters.Stylus = new Styli()
+                scratchLegacy.Parameters.Stylus = new Styli()
                 {
                     Dimensions = new Dictionary<string, double>()
                     {
                         { "radius", scratch.scratchData.tipWidth }
                     }
                 };
-                ScratchData.Parameters.Mark = new MarkGeometry()
+                scratchLegacy.Parameters.Mark = new MarkGeometry()
                 {
                     LengthMm = scratch.scratchData.lengthmm,
                     NominalWidth = scratch.scratchData.tipWidth,
@@ -75,28 +75,28 @@ namespace CyvaRex.Data.Format.Converter
                 };
                 // Tare gets empty sensor sets so later code reading Tare members finds objects
                 // rather than unset sets.
-                ScratchData.Tare = new SensorSet();
-                ScratchData.Tare.Scaled = new AnalogSensorSet();
-                ScratchData.Tare.Raw = new RawSensors();
-                ScratchData.Tare.Tared = new AnalogSensorSet();
+                scratchLegacy.Tare = new SensorSet();
+                scratchLegacy.Tare.Scaled = new AnalogSensorSet();
+                scratchLegacy.Tare.Raw = new RawSensors();
+                scratchLegacy.Tare.Tared = new AnalogSensorSet();
                 // This must run after Data is set and before the loop below. The loop measures
                 // every lateral position from this start sample, and the cast drops any fraction.
-                ScratchData.Parameters.StartDataPoint = (int)ScratchData.CalculateScratchStart();
+                scratchLegacy.Parameters.StartDataPoint = (int)scratchLegacy.CalculateScratchStart();
 
                 for (int i = 0; i < data.Count; i++)
                 {
                     // Position is zero at the start sample and negative for samples recorded
                     // before it. It grows by VelocityMmPerS divided by CaptureRateHz per sample.
-                    data[i].Raw.Virtual.LateralPositionMm = ((i - ScratchData.Parameters.StartDataPoint) / ScratchData.Parameters.CaptureRateHz) * ScratchData.Parameters.VelocityMmPerS;
+                    data[i].Raw.Virtual.LateralPositionMm = ((i - scratchLegacy.Parameters.StartDataPoint) / scratchLegacy.Parameters.CaptureRateHz) * scratchLegacy.Parameters.VelocityMmPerS;
                 }
 
-                ScratchData.RawScannedRegion = scratch.preProcessedScratchRegion;
-                ScratchData.AnalyzedRegion = scratch.processedImage;
-                ScratchData.NormalLoadAtVisibility = scratch.MeanNormalLoadAtStart;
+                scratchLegacy.RawScannedRegion = scratch.preProcessedScratchRegion;
+                scratchLegacy.AnalyzedRegion = scratch.processedImage;
+                scratchLegacy.NormalLoadAtVisibility = scratch.MeanNormalLoadAtStart;
 
                 // The key comes from scratchName, so two scratches with the same name cannot both
                 // be stored.
-                scratches.Add(scratch.scratchName, ScratchData);
+                scratches.Add(scratch.scratchName, scratchLegacy);
             }
 
             return scratches;
