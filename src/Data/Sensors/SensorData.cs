@@ -90,11 +90,8 @@ namespace CyvaRex.Data.Sensors
             Readings = new List<double[]>();
             Segments = new List<LineSegment>();
 
-            double o1 = Low * m + YIntercept;
-            double o2 = High * m + YIntercept;
-
-            AddReading(Low, o1);
-            AddReading(High, o2);
+            AddReading(Low, Low * m + YIntercept);
+            AddReading(High, High * m + YIntercept);
 
             Process();
         }
