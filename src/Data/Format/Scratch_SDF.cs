@@ -46,10 +46,10 @@ namespace CyvaRex.Data.Format
                 if (!File.Exists(Filename))
                     return false;
 
-                using (var sr2 = new BinaryReader(File.Open(Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                using (var reader = new BinaryReader(File.Open(Filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                 {
-                    string tmp = Encoding.ASCII.GetString(sr2.ReadBytes(StringToCheck.Length));
-                    if (tmp == StringToCheck)
+                    string prefix = Encoding.ASCII.GetString(reader.ReadBytes(StringToCheck.Length));
+                    if (prefix == StringToCheck)
                         return true;
                 }
 
