@@ -428,14 +428,9 @@ namespace CyvaRex.Data.Format
             FileName = Path.ChangeExtension(FileName, "sdf");
 
             BinaryFormatter binFmt = new BinaryFormatter();
-            Stream fstream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None);
-            try
+            using (Stream fstream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 binFmt.Serialize(fstream, this);
-            }
-            finally
-            {
-                fstream.Close();
             }
 
         }

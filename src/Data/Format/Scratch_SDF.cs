@@ -65,14 +65,9 @@ namespace CyvaRex.Data.Format
         {
             FileName = Path.ChangeExtension(FileName, "sdf4");
             var formatter = new BinaryFormatter();
-            Stream stream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None);
-            try
+            using (Stream stream = new FileStream(FileName, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 formatter.Serialize(stream, this);
-            }
-            finally
-            {
-                stream.Close();
             }
         }
 
